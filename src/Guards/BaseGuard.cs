@@ -1,0 +1,19 @@
+using ATAS_Indikator.Core.Interfaces;
+
+namespace ATAS_Indikator.Guards
+{
+    /// <summary>Basisklasse für Guards – gemeinsamer Name.</summary>
+    public abstract class BaseGuard : ISignalGuard
+    {
+        /// <summary>
+        /// Used by GuardManager.IsGuardActive for a case-insensitive lookup, so it should stay
+        /// unique among registered guards.
+        /// </summary>
+        public abstract string Name { get; }
+
+        /// <summary>Default-No‑Op (nur für zeitbasierte Guards relevant).</summary>
+        public virtual void Update(int barIndex) { }
+
+        public abstract bool IsActive(int barIndex);
+    }
+}
