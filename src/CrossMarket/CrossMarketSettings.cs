@@ -29,5 +29,5 @@ internal sealed class CrossMarketSettings
     public int ZeitfensterSek => _p.CrossMarketZeitfensterSek;
     public bool KerzenfensterAktiv => _p.CrossMarketKerzenFensterAktivieren;
     public int AnzahlKerzen => _p.CrossMarketAnzahlKerzen;
-    public KerzenZaehlerModus KerzenZaehler => IstSender? KerzenZaehlerModus.AnzahlKerzen : KerzenZaehlerModus.LetzteNKerzenGruene;
+    public KerzenZaehlerModus KerzenZaehler => IstSender? KerzenZaehlerModus.ImSender : KerzenZaehlerModus.ImEmpfaenger;
 }

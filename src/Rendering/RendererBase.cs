@@ -4,18 +4,6 @@ using OFT.Rendering.Context;
 namespace ATAS_Indikator.Rendering
 {
     /// <summary>
-    /// Basis-Interface für alle Renderer
-    /// </summary>
-    internal interface IChartRenderer
-    {
-        /// <summary>
-        /// Callers pass every drawing layout; each renderer decides for itself which layout it
-        /// draws in.
-        /// </summary>
-        void Render(OFT.Rendering.Context.RenderContext context, ATAS.Indicators.DrawingLayouts layout);
-    }
-
-    /// <summary>
     /// Abstrakte Basisklasse, die gemeinsame Guards kapselt
     /// </summary>
     internal abstract class RendererBase : IChartRenderer

@@ -234,10 +234,13 @@ namespace ATAS_Indikator.Services
         {
             // Each feed is fetched separately; a failure on one is logged and skipped, so the
             // result may hold only one week or be empty.
+            // NEWS_FEED_URL, where set, replaces the feed's base address (e.g. a stand-in on this
+            // machine).
+            var baseUrl = (Environment.GetEnvironmentVariable("NEWS_FEED_URL") ?? "https://nfs.faireconomy.media").TrimEnd('/');
             var urls = new[]
             {
-                "https://nfs.faireconomy.media/ff_calendar_thisweek.xml",
-                "https://nfs.faireconomy.media/ff_calendar_nextweek.xml"
+                $"{baseUrl}/ff_calendar_thisweek.xml",
+                $"{baseUrl}/ff_calendar_nextweek.xml"
             };
 
             var allEvents = new List<NewsEvent>();
