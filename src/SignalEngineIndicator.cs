@@ -30,6 +30,7 @@ namespace ATAS_Indikator
         // Per-bar lists, held by reference by sources, guards and renderers.
         internal readonly List<decimal> Opens = new(), Highs = new(), Lows = new(), Closes = new(), Volumes = new(), Deltas = new();
         internal readonly List<decimal> UpperHalfVolumes = new(), LowerHalfVolumes = new();
+        internal readonly List<decimal> LowerZoneBids = new(), LowerZoneAsks = new(), UpperZoneBids = new(), UpperZoneAsks = new();
         internal readonly List<decimal> Pocs = new(), Vahs = new(), Vals = new(), Vwaps = new();
         internal readonly List<DateTime> Times = new();
 
@@ -151,10 +152,46 @@ namespace ATAS_Indikator
             bool blocked = _guardManager.HasGuards && _guardManager.IsBlocked(bar);
             if (blocked) _blockedBars[bar] = string.Join(", ", _guards.Where(g => g.IsActive(bar)).Select(g => g.Name));
             else _blockedBars.Remove(bar);
-            _engine.Process(bar, !blocked);
+
+            // A receiver keeps its own signals only while the sender's release is open.
+            var now = CrossMarketNow(bar);
+            CountDownCrossMarket(now);
+            bool released = !_crossMarket.IstEmpfaenger || _crossMarket.IstSender || CrossMarketBus.GetOpen();
+            _engine.Process(bar, !blocked && released);
+            if (_crossMarket.IstSender && _engine.Signals.Count > 0 && _engine.Signals[^1].BarIndex == bar)
+            {
+                CrossMarketBus.NotifySignal(now, bar);
+                CrossMarketBus.SetRemainingBars(_crossMarket.AnzahlKerzen);
+            }
 
             if (blocked) _channelRenderer.RenderBlocked(bar);
             else _channelRenderer.Render(bar);
+        }
+
+        /// <summary>
+        /// The status panel's time base: the wall clock for a bar within 5 minutes of it, else
+        /// the bar's time.
+        /// </summary>
+        private DateTime CrossMarketNow(int bar)
+        {
+            var barUtc = Times[bar].ToUniversalTime();
+            var now = DateTime.UtcNow;
+            return Math.Abs((now - barUtc).TotalMinutes) < 5 ? now : barUtc;
+        }
+
+        /// <summary>
+        /// Only the sender writes the bus: on each of its bars after its signal it counts the
+        /// candle window down (KerzenZaehler names the sender's side), and closes the release
+        /// when the candle window is used up or the time window has passed.
+        /// </summary>
+        private void CountDownCrossMarket(DateTime now)
+        {
+            bool zaehlt = _crossMarket.IstSender && _crossMarket.KerzenZaehler == KerzenZaehlerModus.ImSender;
+            if (!zaehlt || !CrossMarketBus.GetOpen() || now <= CrossMarketBus.LastSignalUtc) return;
+            if (_crossMarket.KerzenfensterAktiv) CrossMarketBus.SetRemainingBars(CrossMarketBus.RemainingBars - 1);
+            if ((_crossMarket.KerzenfensterAktiv && CrossMarketBus.RemainingBars == 0)
+                || (_crossMarket.ZeitfensterAktiv && (now - CrossMarketBus.LastSignalUtc).TotalSeconds >= _crossMarket.ZeitfensterSek))
+                CrossMarketBus.SetOpen(false);
         }
 
         private void Rebuild()
@@ -236,6 +273,13 @@ namespace ATAS_Indikator
                 else { upper += level.Volume / 2m; lower += level.Volume / 2m; }
             }
             Set(UpperHalfVolumes, bar, upper); Set(LowerHalfVolumes, bar, lower);
+
+            // Absorption zones at the candle's ends: the outer half or third of the range.
+            decimal zone = (c.High - c.Low) / (_p.AbsorptionParameter.KerzenZone == PositionZone.Drittel ? 3m : 2m);
+            var lowerZone = c.Levels.Where(x => x.Price <= c.Low + zone).ToList();
+            var upperZone = c.Levels.Where(x => x.Price >= c.High - zone).ToList();
+            Set(LowerZoneBids, bar, lowerZone.Sum(x => x.Bid)); Set(LowerZoneAsks, bar, lowerZone.Sum(x => x.Ask));
+            Set(UpperZoneBids, bar, upperZone.Sum(x => x.Bid)); Set(UpperZoneAsks, bar, upperZone.Sum(x => x.Ask));
 
             if (c.Time.Date != _sessionDay)
             {

@@ -35,6 +35,7 @@ namespace ATAS_Indikator.Signals
             Add(p.UndDeltaTurnaroundSignal, p.OderDeltaTurnaroundSignal, () => new DeltaTurnaroundSignal("DeltaTurnaround", cm, p, o, h, l, c, v, d, t));
             Add(p.UndExhaustion, p.OderExhaustion, () => new ExhaustionSignal(null, p.ExhaustionParameter, cm, p, o, h, l, c, ind.UpperHalfVolumes, ind.LowerHalfVolumes));
             Add(p.UndImbalance, p.OderImbalance, () => new ImbalanceSignal(null, p.ImbalanceParameter, cm, p, o, h, l, c, v, d, t));
+            Add(p.UndAbsorption, p.OderAbsorption, () => new AbsorptionSignal(null, p.AbsorptionParameter, cm, p, o, h, l, c, ind.LowerZoneBids, ind.LowerZoneAsks, ind.UpperZoneBids, ind.UpperZoneAsks));
             Add(p.UndBidAskRatio, p.OderBidAskRatio, () => new BidAskVolumeRatioSignal(null, p.BidAskVolumeRatioParameter, cm, p, o, h, l, c, v, d, t));
             Add(p.UndCumulativeDelta, p.OderCumulativeDelta, () => new CumulativeDeltaSignal(null, p.CumulativeDeltaParameter, cm, p, o, h, l, c, v, d, t));
             // The divergence source checks its own switch.
