@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using System.Threading;
 using ATAS.Indicators;
 using ATAS_Indikator.Channels;
 using ATAS_Indikator.Core.Models;
@@ -245,12 +246,22 @@ namespace ATAS_Indikator
             UpdateIntervalMinutes = _p.GuardNewsUpdateIntervalMinutes
         };
 
-        /// <summary>The news service is started once and kept across recalculations.</summary>
+        /// <summary>
+        /// The news service is started once and kept across recalculations. Its first load is
+        /// awaited (10 s at most; every load ends with a "[NEWS-SERVICE] Cache" log line), so
+        /// that the bars already there are checked against the calendar.
+        /// </summary>
         private NewsService NewsService()
         {
             if (_newsService != null) return _newsService;
-            _newsService = new NewsService(_p.GuardNewsApiKey ?? string.Empty, msg => this.LogInfoIf(_p.DebugLogging, msg));
+            var loaded = new ManualResetEventSlim();
+            _newsService = new NewsService(_p.GuardNewsApiKey ?? string.Empty, msg =>
+            {
+                this.LogInfoIf(_p.DebugLogging, msg);
+                if (msg.StartsWith("[NEWS-SERVICE] Cache")) loaded.Set();
+            });
             _newsService.StartAutoUpdate(_p.GuardNewsUpdateIntervalMinutes);
+            loaded.Wait(TimeSpan.FromSeconds(10));
             return _newsService;
         }
 
