@@ -17,17 +17,7 @@ namespace ATAS.Indicators
         }
 
         // For an ExtendedIndicator this is the Container's region (shared, both ways).
-        public System.Drawing.Rectangle Region
-        {
-            get => _indicator is ExtendedIndicator ext ? ext.Container.Region : _region;
-            set
-            {
-                if (_indicator is ExtendedIndicator ext)
-                    ext.Container.Region = value;
-                else
-                    _region = value;
-            }
-        }
+        public System.Drawing.Rectangle Region => _indicator is ExtendedIndicator ext ? ext.Container.Region : _region;
 
         public DrawingObjectsListInfo DrawingObjectsListInfo { get; } = new DrawingObjectsListInfo();
 

@@ -45,10 +45,6 @@ namespace ATAS.Indicators
         {
         }
 
-        protected virtual void OnRecalculate()
-        {
-        }
-
         protected virtual void OnDispose()
         {
         }
@@ -79,11 +75,10 @@ namespace ATAS.Indicators
             OnNewPrice(CurrentBar - 1, price);
         }
 
-        // Zeroes every ValueDataSeries, calls OnRecalculate, then OnCalculate for every bar in order.
+        // Zeroes every ValueDataSeries, then calls OnCalculate for every bar in order.
         public void RecalculateValues()
         {
             DataSeries.ClearAll();
-            OnRecalculate();
             for (int bar = 0; bar < _candles.Count; bar++)
                 OnCalculate(bar, _candles[bar].Close);
         }

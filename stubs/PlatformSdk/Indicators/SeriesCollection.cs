@@ -15,10 +15,6 @@ namespace ATAS.Indicators
             _owner = owner;
         }
 
-        public int Count => _series.Count;
-
-        public IDataSeries this[int i] => _series[i];
-
         // A new ValueDataSeries is sized at once to the indicator's current bar count.
         public void Add(IDataSeries series)
         {
