@@ -110,9 +110,6 @@ namespace ATAS_Indikator
 
         private bool _supraClusterAktivieren;
         private int _supraLookbackPeriode = 10, _supraMindestanzahl = 2, _supraAbstand = 10;
-        private System.Drawing.Color _supraClusterFarbe = System.Drawing.Color.FromArgb(220, 20, 20), _supraClusterDotColor = System.Drawing.Color.White;
-        private int _supraClusterGroesse = 120, _supraClusterDotSize = 8;
-        private bool _supraClusterUseDot;
 
         [Display(Name = "Supra Cluster aktivieren", GroupName = "Supra Cluster", Order = 10)]
         public bool SupraClusterAktivieren { get => _supraClusterAktivieren; set { _supraClusterAktivieren = value; RecalculateValues(); } }
@@ -123,15 +120,15 @@ namespace ATAS_Indikator
         [Display(Name = "Maximaler Abstand (Ticks)", GroupName = "Supra Cluster", Order = 40)]
         public int SupraAbstand { get => _supraAbstand; set { _supraAbstand = Math.Max(0, value); RecalculateValues(); } }
         [Display(Name = "Farbe", GroupName = "Supra Cluster", Order = 50)]
-        public System.Drawing.Color SupraClusterFarbe { get => _supraClusterFarbe; set => _supraClusterFarbe = value; }
+        public System.Drawing.Color SupraClusterFarbe { get; set; } = System.Drawing.Color.FromArgb(220, 20, 20);
         [Display(Name = "Größe (px)", GroupName = "Supra Cluster", Order = 60)]
-        public int SupraClusterGroesse { get => _supraClusterGroesse; set => _supraClusterGroesse = value; }
+        public int SupraClusterGroesse { get; set; } = 120;
         [Display(Name = "Punkt statt Logo", GroupName = "Supra Cluster", Order = 70)]
-        public bool SupraClusterUseDot { get => _supraClusterUseDot; set => _supraClusterUseDot = value; }
+        public bool SupraClusterUseDot { get; set; }
         [Display(Name = "Punktgröße (px)", GroupName = "Supra Cluster", Order = 80)]
-        public int SupraClusterDotSize { get => _supraClusterDotSize; set => _supraClusterDotSize = value; }
+        public int SupraClusterDotSize { get; set; } = 8;
         [Display(Name = "Punktfarbe", GroupName = "Supra Cluster", Order = 90)]
-        public System.Drawing.Color SupraClusterDotColor { get => _supraClusterDotColor; set => _supraClusterDotColor = value; }
+        public System.Drawing.Color SupraClusterDotColor { get; set; } = System.Drawing.Color.White;
 
         // --- Results for the host ---
         /// <summary>Signals kept so far (after guards).</summary>
