@@ -44,10 +44,12 @@ namespace ATAS_Indikator
         private readonly List<ISignalGuard> _guards = new();
         private readonly Dictionary<int, string> _blockedBars = new();
         private NewsService _newsService;
+        private readonly ValueDataSeries _vwapSeries = new("VWAP");
 
         // Previous session (calendar day) levels for the volume guard.
         private readonly SortedDictionary<decimal, decimal> _sessionProfile = new();
         private DateTime _sessionDay;
+        private DateTime _crossMarketSignalUtc = DateTime.MinValue;
         private (decimal Poc, decimal Vah, decimal Val, decimal Vwap) _previousSession;
 
         public SignalEngineIndicator()
@@ -55,6 +57,7 @@ namespace ATAS_Indikator
             _p.SetOnChangeAction(RecalculateValues);
             _channelManager = new ChannelManager(_p, Closes, TickSize);
             _crossMarket = new CrossMarketSettings(_p);
+            DataSeries.Add(_vwapSeries);
             _engine = new SignalEngine(this, _p, _channelManager);
 
             Und = new UndSignalGroup(_p, RecalculateValues);
@@ -157,13 +160,12 @@ namespace ATAS_Indikator
             bool released = !_crossMarket.IstEmpfaenger || _crossMarket.IstSender || CrossMarketBus.GetOpen();
             _engine.Process(bar, !blocked && released);
             if (_crossMarket.IstSender && _engine.Signals.Count > 0 && _engine.Signals[^1].BarIndex == bar)
-            {
                 CrossMarketBus.NotifySignal(now, bar);
-                CrossMarketBus.SetRemainingBars(_crossMarket.AnzahlKerzen);
-            }
 
             if (blocked) _channelRenderer.RenderBlocked(bar);
             else _channelRenderer.Render(bar);
+            // "VWAP anzeigen": the previous session's VWAP, the level "VWAP sperren" blocks at.
+            _vwapSeries[bar] = _p.VwapAnzeigen ? Vwaps[bar] : 0m;
         }
 
         /// <summary>
@@ -178,15 +180,21 @@ namespace ATAS_Indikator
         }
 
         /// <summary>
-        /// Only the sender writes the bus: on each of its bars after its signal it counts the
-        /// candle window down (KerzenZaehler names the sender's side), and closes the release
-        /// when the candle window is used up or the time window has passed.
+        /// The receiver counts its window in its own candles with its own settings (KerzenZaehler
+        /// names the receiver's side): a new sender signal on the bus starts it at this bar with
+        /// AnzahlKerzen candles, each later bar counts it down, and the release closes when the
+        /// candle window is used up or the time window has passed.
         /// </summary>
         private void CountDownCrossMarket(DateTime now)
         {
-            bool zaehlt = _crossMarket.IstSender && _crossMarket.KerzenZaehler == KerzenZaehlerModus.ImSender;
-            if (!zaehlt || !CrossMarketBus.GetOpen() || now <= CrossMarketBus.LastSignalUtc) return;
-            if (_crossMarket.KerzenfensterAktiv) CrossMarketBus.SetRemainingBars(CrossMarketBus.RemainingBars - 1);
+            bool zaehlt = _crossMarket.IstEmpfaenger && _crossMarket.KerzenZaehler == KerzenZaehlerModus.ImEmpfaenger;
+            if (!zaehlt || !CrossMarketBus.GetOpen()) return;
+            if (CrossMarketBus.LastSignalUtc != _crossMarketSignalUtc)
+            {
+                _crossMarketSignalUtc = CrossMarketBus.LastSignalUtc;
+                CrossMarketBus.SetRemainingBars(_crossMarket.AnzahlKerzen);
+            }
+            else if (_crossMarket.KerzenfensterAktiv) CrossMarketBus.SetRemainingBars(CrossMarketBus.RemainingBars - 1);
             if ((_crossMarket.KerzenfensterAktiv && CrossMarketBus.RemainingBars == 0)
                 || (_crossMarket.ZeitfensterAktiv && (now - CrossMarketBus.LastSignalUtc).TotalSeconds >= _crossMarket.ZeitfensterSek))
                 CrossMarketBus.SetOpen(false);
@@ -340,11 +348,14 @@ namespace ATAS_Indikator
 
         protected override void OnDispose() => _newsService?.Dispose();
 
-        /// <summary>One legend entry per signal source switched on, in that type's colour.</summary>
+        /// <summary>
+        /// One legend entry per signal source switched on, in the colour of that type's arrows
+        /// (before the first bar, when there are no arrows yet, in the legend's own colour).
+        /// </summary>
         IReadOnlyList<LegendEntry> ILegendDataSource.GetActiveEntries()
             => _engine.SourceNames.Select(name =>
             {
-                var c = LegendRenderer.ToMediaColor(name);
+                var c = _channelRenderer?.GetColorBySignalType(name) ?? LegendRenderer.ToMediaColor(name);
                 return new LegendEntry(name, System.Drawing.Color.FromArgb(c.A, c.R, c.G, c.B));
             }).ToList();
 

@@ -1,5 +1,5 @@
 // ==========================================
-// CrossMarketBus  (nur Sender schreibt, alle lesen)
+// CrossMarketBus  (Sender meldet Signale, Empfänger zählt sein Fenster, alle lesen)
 // ==========================================
 using System;
 using System.Threading;

@@ -161,7 +161,7 @@ namespace ATAS_Indikator.UI
         }
 
         /// <summary>Gibt die Farbe für einen Signal-Typ zurück.</summary>
-        private System.Windows.Media.Color GetColorBySignalType(string signalType)
+        internal System.Windows.Media.Color GetColorBySignalType(string signalType)
         {
             var lower = signalType.ToLower();
             

@@ -60,6 +60,15 @@ namespace ATAS_Indikator.Tests
         }
 
         [Fact]
+        public void The_legend_shows_one_dot_per_source_in_its_arrows_colour()
+        {
+            var ind = Run(Candles(), NoFilter.Concat(new[] { "OderVolumen=true", "OderDeltaTurnaroundSignal=true" }).ToArray());
+            var ctx = new OFT.Rendering.Context.RenderContext();
+            ind.Render(ctx);
+            Assert.Equal(new[] { "FillEllipse(#F00000FF", "FillEllipse(#FFD45100" }, ctx.Calls.Where(c => c.StartsWith("FillEllipse")).Select(c => c.Split(',')[0]));
+        }
+
+        [Fact]
         public void Delta_in_trade_direction_drops_a_volume_signal_against_the_delta()
         {
             var settings = Sources.Concat(new[] { "OderVolumen=true", "DeltaHandelsrichtungVolumen=true" }).ToArray();

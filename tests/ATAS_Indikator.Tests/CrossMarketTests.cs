@@ -36,10 +36,10 @@ namespace ATAS_Indikator.Tests
         }
 
         [Fact]
-        public void The_receiver_keeps_its_signals_only_inside_the_senders_windows()
+        public void The_receiver_keeps_its_signals_only_inside_its_own_candle_window()
         {
             var window = new[] { "CrossMarketKerzenFensterAktivieren=true", "CrossMarketAnzahlKerzen=3" };
-            var (sender, receiver) = RunPair(12, new[] { 3, 10 }, window, window);
+            var (sender, receiver) = RunPair(12, new[] { 3, 10 }, new string[0], window);
             Assert.Equal(new[] { 3, 10 }, sender.Signals.Select(s => s.BarIndex));
             Assert.Equal(new[] { 3, 4, 5, 10, 11 }, receiver.Signals.Select(s => s.BarIndex));
             Assert.Equal(new[] { "Modus : Sender", "Freigabe : AN" }, Panel(sender));
@@ -47,23 +47,28 @@ namespace ATAS_Indikator.Tests
         }
 
         [Fact]
-        public void The_candle_window_counts_down_on_each_sender_bar()
+        public void The_candle_window_counts_down_on_each_receiver_bar_whatever_the_senders_timeframe()
         {
-            var sender = Run(new Candle[0], Delta.Concat(new[] { "CrossMarketSenderAktivieren=true", "CrossMarketKerzenFensterAktivieren=true", "CrossMarketAnzahlKerzen=3" }).ToArray());
+            var sender = Run(new Candle[0], Delta.Append("CrossMarketSenderAktivieren=true").ToArray());
+            var receiver = Run(new Candle[0], Delta.Concat(new[] { "CrossMarketEmpfaengerAktivieren=true", "CrossMarketKerzenFensterAktivieren=true", "CrossMarketAnzahlKerzen=3" }).ToArray());
             var seen = new List<(int, bool)>();
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < 12; i++)
             {
-                sender.AddCandle(i == 1 ? Flat(i, 100, 20, 150) : Flat(i, 100));
+                // The sender's candles are of 30 minutes, the receiver's of 5; the sender's second candle signals.
+                if (i % 6 == 0) sender.AddCandle(i == 6 ? Bar(Start.AddMinutes(30), 100, 101, 99, 100, (100, 20, 150)) : Bar(Start.AddMinutes(5 * i), 100, 101, 99, 100, (100, 50, 50)));
+                receiver.AddCandle(Flat(i, 200, 20, 150));
                 seen.Add((CrossMarketBus.RemainingBars, CrossMarketBus.GetOpen()));
             }
-            Assert.Equal(new[] { (3, true), (2, true), (1, true), (0, false), (0, false) }, seen.Skip(1));
+            Assert.Equal(new[] { (3, true), (2, true), (1, true), (0, false), (0, false) }, seen.Skip(6).Take(5));
+            Assert.Equal(new[] { 6, 7, 8 }, receiver.Signals.Select(s => s.BarIndex));
+            Assert.Equal(new[] { "Modus : Empfänger", "Freigabe : AUS" }, Panel(receiver));
         }
 
         [Fact]
         public void The_time_window_closes_the_release_when_its_seconds_have_passed()
         {
             var window = new[] { "CrossMarketZeitfensterAktiv=true", "CrossMarketZeitfensterSek=600" };
-            var (_, receiver) = RunPair(8, new[] { 2, 7 }, window, window);
+            var (_, receiver) = RunPair(8, new[] { 2, 7 }, new string[0], window);
             Assert.Equal(new[] { 2, 3, 7 }, receiver.Signals.Select(s => s.BarIndex));
             Assert.Equal(new[] { "Modus : Empfänger", "Freigabe : AN", "Zeit : 600s/600s" }, Panel(receiver));
         }

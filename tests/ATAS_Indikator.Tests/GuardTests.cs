@@ -78,6 +78,16 @@ namespace ATAS_Indikator.Tests
         }
 
         [Fact]
+        public void Vwap_anzeigen_shows_the_previous_sessions_vwap_once_switched_on()
+        {
+            var candles = new[] { Bar(0, 100, 105, 100, 105, (100, 20, 20), (105, 5, 5)), Bar(Start.AddDays(1), 105, 106, 104, 105, (105, 10, 10)) };
+            var ind = Run(candles);
+            Assert.Equal(0m, Series(ind, "VWAP", 1));
+            Host.Program.Apply(ind, "VwapAnzeigen=true");
+            Assert.Equal(new[] { 0m, 101m }, new[] { Series(ind, "VWAP", 0), Series(ind, "VWAP", 1) });
+        }
+
+        [Fact]
         public void Session_levels_hold_70_percent_around_the_poc()
         {
             var profile = new SortedDictionary<decimal, decimal> { [100] = 10, [101] = 30, [102] = 50, [103] = 5, [104] = 5 };
