@@ -25,12 +25,17 @@ namespace Host
         {
             if (args.Length == 0) { Console.WriteLine(Usage); return 1; }
             var instances = new List<(string Csv, SignalEngineIndicator Indicator, List<Candle> Candles)>();
-            foreach (var part in Split(args))
+            try
             {
-                var indicator = new SignalEngineIndicator();
-                foreach (var arg in part.Skip(1)) Apply(indicator, arg);
-                instances.Add((part[0], indicator, ReadCandles(part[0])));
+                foreach (var part in Split(args))
+                {
+                    var indicator = new SignalEngineIndicator();
+                    foreach (var arg in part.Skip(1)) Apply(indicator, arg);
+                    instances.Add((part[0], indicator, ReadCandles(part[0])));
+                }
             }
+            // A wrong setting or a missing file ends with its message and the usage, not a stack trace.
+            catch (Exception e) { Console.WriteLine(e.GetBaseException().Message + "\n" + Usage); return 1; }
 
             // Bars of all instances are fed in time order, as they would arrive live.
             var feed = instances.SelectMany((inst, i) => inst.Candles.Select(c => (Index: i, Candle: c)))
