@@ -32,8 +32,8 @@ namespace ATAS_Indikator.Guards
         private DateTime? _blockUntil;
 
         /// <summary>
-        /// Index i holds the ATR of bar i; the cache only grows and is never recomputed, so earlier
-        /// bars changing after they are cached are not reflected.
+        /// Index i holds the ATR of bar i. Bars before the one updated are kept; that bar itself is
+        /// computed anew on each Update, so a forming bar's changing high and low are reflected.
         /// </summary>
         private readonly List<decimal> _atrCache = new List<decimal>();
 
@@ -128,6 +128,7 @@ namespace ATAS_Indikator.Guards
             int toCalc = Math.Min(targetBar, maxAvail);
             if (toCalc < 0) return;
 
+            if (_atrCache.Count > toCalc) _atrCache.RemoveRange(toCalc, _atrCache.Count - toCalc);
             int start = _atrCache.Count;
             for (int b = start; b <= toCalc; b++)
             {

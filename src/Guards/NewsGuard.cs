@@ -63,7 +63,7 @@ namespace ATAS_Indikator.Guards
                 var currentTime = _times[barIndex];
                 
                 // 2. Performance-Optimierung: Nur alle 30 Sekunden neue Prüfung
-                if ((currentTime - _lastCheck).TotalSeconds < 30)
+                if (Math.Abs((currentTime - _lastCheck).TotalSeconds) < 30)
                 {
                     // Verwende Cache-Ergebnis
                     var cachedResult = _lastActiveEvents.FirstOrDefault(e => 
@@ -74,8 +74,8 @@ namespace ATAS_Indikator.Guards
                         if (_debugLogging && _indicator != null) LoggerHelper.LogInfo(_indicator, $"[NEWS-GUARD] Cache-Hit: {cachedResult.GetDescription()}");
                         return true;
                     }
-                    // The cache is reused only while the time difference is below 30 s; a bar time
-                    // earlier than the last check also takes this path.
+                    // The cache is reused only while the bar time lies within 30 s of the last
+                    // check, before or after it; an earlier bar further back gets a fresh lookup.
                     return false;
                 }
 

@@ -34,8 +34,8 @@ namespace ATAS_Indikator.Guards
                 
                 try
                 {
-                    isUsInstrument = IsUsInstrument(instrumentSymbol);
                     isEuroInstrument = IsEuroInstrument(instrumentSymbol);
+                    isUsInstrument = !isEuroInstrument && IsUsInstrument(instrumentSymbol);
                 }
                 catch
                 {
@@ -44,8 +44,7 @@ namespace ATAS_Indikator.Guards
                     isEuroInstrument = false;
                 }
                 
-                // A symbol matching both the US and the Euro checks gets both sets, since each
-                // check then passes on its own flag.
+                // A Euro symbol holding a US token, such as ES in FESX, counts as Euro only.
                 bool shouldAddUsEvents = parameters.GuardSessionUs && ((!isUsInstrument && !isEuroInstrument) || isUsInstrument);
                 bool shouldAddEuroEvents = parameters.GuardSessionEuro && ((!isUsInstrument && !isEuroInstrument) || isEuroInstrument);
                 

@@ -154,9 +154,12 @@ namespace ATAS_Indikator.Services
                 // Cache aktualisieren
                 var events = await FetchEventsFromApi(daysAhead);
                 
+                // An empty result (HTTP error, server limit) keeps the cached events, as in
+                // UpdateNewsCache; the next fetch still waits 10 minutes.
                 lock (_cacheLock)
                 {
-                    _cachedEvents = events;
+                    if (events.Count > 0) _cachedEvents = events;
+                    else events = _cachedEvents;
                     _lastUpdate = DateTime.UtcNow;
                 }
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ATAS.Indicators;
+using ATAS_Indikator.Guards;
+using ATAS_Indikator.UI;
 using OFT.Rendering.Context;
 using Xunit;
 using static ATAS_Indikator.Tests.TestData;
@@ -53,6 +55,9 @@ namespace ATAS_Indikator.Tests
         {
             var ind = Guarded(Candles(), "--symbol=ES", "GuardTime=true", "GuardSessionUs=true", "GuardSessionUsOffset=10");
             Assert.Equal(new[] { 4, 5, 6, 7, 8 }, Blocked(ind, "SessionGuard"));
+            // FESX holds "ES" but is a Euro future: only the Euro windows (08:00 ± 70) count.
+            ind = Guarded(Candles(), "--symbol=FESX", "GuardTime=true", "GuardSessionUs=true", "GuardSessionEuro=true", "GuardSessionEuroOffset=70");
+            Assert.Equal(new[] { 0, 1, 2 }, Blocked(ind, "SessionGuard"));
         }
 
         [Fact]
@@ -61,6 +66,19 @@ namespace ATAS_Indikator.Tests
             var candles = Candles().Select((c, i) => i == 10 ? Bar(i, 100, 105, 95, 100, (100, 20, 150)) : c);
             var ind = Guarded(candles, "GuardAtr=true", "AtrZeitsperreStufe1Sekunden=600");
             Assert.Equal(new[] { 10, 11, 12 }, Blocked(ind, "ATR"));
+
+            // A forming bar opens with no range and then widens: its ATR is read anew each update.
+            var highs = new List<decimal>(); var lows = new List<decimal>(); var closes = new List<decimal>(); var times = new List<DateTime>();
+            var guard = new AtrGuard(new ParameterDefinitions { GuardAtr = true }, highs, lows, closes, times);
+            for (int i = 0; i <= 20; i++)
+            {
+                highs.Add(i < 20 ? 101 : 100); lows.Add(i < 20 ? 99 : 100); closes.Add(100); times.Add(Start.AddMinutes(5 * i));
+                guard.Update(i);
+            }
+            Assert.False(guard.IsActive(20));
+            (highs[20], lows[20]) = (105, 95);
+            guard.Update(20);
+            Assert.True(guard.IsActive(20));
         }
 
         [Fact]

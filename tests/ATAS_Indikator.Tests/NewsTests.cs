@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using ATAS_Indikator.Guards;
+using ATAS_Indikator.Services;
 using NewsFeed;
 using Xunit;
 using static ATAS_Indikator.Tests.TestData;
@@ -66,6 +71,34 @@ namespace ATAS_Indikator.Tests
             Assert.Equal(new[] { 10, 11, 12, 13, 14, 15, 18, 19, 20, 21, 22, 23 }, Blocked(RunToday("GuardNewsMediumImpact=true")));
             Assert.Equal(new[] { 2, 3, 4, 5, 6, 7, 10, 11, 12, 13, 14, 15 }, Blocked(RunToday("GuardNewsMonitoredCountries=us, de")));
             Assert.Empty(Blocked(RunToday("GuardNewsHighImpact=false")));
+        }
+
+        private static NewsService LoadedService()
+        {
+            var service = new NewsService(string.Empty);
+            service.StartAutoUpdate(60);
+            Assert.True(SpinWait.SpinUntil(() => service.IsCacheReady, 5000));
+            return service;
+        }
+
+        [Fact]
+        public void A_bar_earlier_than_the_last_lookup_is_looked_up_again()
+        {
+            using var service = LoadedService();
+            var times = new List<DateTime> { Today.AddHours(10).AddMinutes(30), Today.AddHours(10).AddMinutes(5) };
+            var guard = new NewsGuard(new NewsGuardParameters { Enabled = true, PreBlockMinutes = 10, PostBlockMinutes = 15 }, times, service);
+            Assert.False(guard.IsActive(0));
+            Assert.True(guard.IsActive(1));
+        }
+
+        [Fact]
+        public void A_failed_refresh_of_an_old_cache_keeps_its_events()
+        {
+            using var service = LoadedService();
+            // The cache is more than ten minutes old and the feed is gone.
+            typeof(NewsService).GetField("_lastUpdate", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(service, DateTime.MinValue);
+            _server.Dispose();
+            Assert.Equal(2, service.GetUpcomingEventsAsync(new[] { "US" }).GetAwaiter().GetResult().Count);
         }
 
         [Fact]
