@@ -76,6 +76,20 @@ namespace ATAS_Indikator.Tests
         }
 
         [Fact]
+        public void Imbalance_takes_its_direction_from_the_delta()
+        {
+            var candles = Enumerable.Range(0, 12).Select(i => i == 8 ? Flat(i, 100, 150, 20) : i == 10 ? Flat(i, 100, 20, 150) : Flat(i, 100, 50, 55));
+            Assert.Equal(new[] { "8 Imbalance Short", "10 Imbalance Long" }, Kept(Run(candles, NoFilter.Concat(new[] { "OderImbalance=true", "Signalparameter.Imbalance.AdaptiveAutomatic=true" }).ToArray())));
+        }
+
+        [Fact]
+        public void Exhaustion_in_manual_mode_marks_no_bar_without_its_pattern()
+        {
+            var candles = Enumerable.Range(0, 52).Select(i => Flat(i, 100));
+            Assert.Empty(Kept(Run(candles, NoFilter.Concat(new[] { "OderExhaustion=true", "Signalparameter.Exhaustion.AdaptiveAutomatic=false" }).ToArray())));
+        }
+
+        [Fact]
         public void Delta_direction_rules()
         {
             var p = new ParameterDefinitions();

@@ -56,9 +56,9 @@ namespace ATAS_Indikator.Signals.Sources
             signal = null;
             // Minimum bar index before any test: 4 in automatic mode, the lookback in manual mode.
             int reqBars = _p.AdaptiveAutomatic ? 4 : _p.ManualLookbackPeriod;
-            // In manual mode bar 50 always returns a marker whose type reports the settings,
-            // regardless of the bar's data.
-            if (!_p.AdaptiveAutomatic && barIndex == 50)
+            // With debug logging on, manual mode marks bar 50 with a marker whose type reports the
+            // settings, regardless of the bar's data; without it, no such marker is made.
+            if (_ui.DebugLogging && !_p.AdaptiveAutomatic && barIndex == 50)
             {
                 signal = new SignalDto { BarIndex = barIndex, Price = _lows[barIndex], Direction = 1, Type = $"DEBUG_AUTO:{_p.AdaptiveAutomatic}_MANUAL:{_p.ManualLookbackPeriod}_REQ:{reqBars}" };
                 return true;

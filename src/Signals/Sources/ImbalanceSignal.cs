@@ -119,9 +119,9 @@ namespace ATAS_Indikator.Signals.Sources
 
             if (imbalanceRatio < threshold) return false;
 
-            // The ratio is an absolute value, so it is never below zero; any ratio above 0 gives
-            // Long, and only a ratio of exactly 0 gives Short.
-            var side = imbalanceRatio > 0m ? TradeSide.Long : TradeSide.Short;
+            // The ratio is an absolute value, so the direction comes from the delta's sign: a
+            // positive delta gives Long, any other Short.
+            var side = _deltas[barIndex] > 0m ? TradeSide.Long : TradeSide.Short;
 
             // Channel filters apply only when trading channel 0 exists; without it the signal goes
             // straight to the delta-direction check.
