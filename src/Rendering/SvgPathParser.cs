@@ -58,9 +58,10 @@ internal static class SvgPathParser
                 cmd = c;
                 i++;
             }
-            else if (cmd == ' ')
+            else if (cmd == ' ' || char.ToUpperInvariant(cmd) == 'Z')
             {
-                // A number before any command letter has no command to belong to.
+                // A number before any command letter has no command to belong to, nor has one
+                // after Z, which takes no numbers.
                 throw new FormatException($"Unexpected character '{c}' at position {i}");
             }
 
@@ -180,9 +181,12 @@ internal static class SvgPathParser
         List<PointF> poly,
         PointF p0, PointF p1, PointF p2, PointF p3)
     {
-        // von 0+Step bis 1 (Startpunkt ist bereits enthalten)
-        for (float t = CurveStep; t <= 1f; t += CurveStep)
+        // von 0+Step bis 1 (Startpunkt ist bereits enthalten); t is counted in whole steps, so
+        // the last sample falls on t=1 exactly.
+        int steps = (int)Math.Round(1f / CurveStep);
+        for (int k = 1; k <= steps; k++)
         {
+            float t = k / (float)steps;
             float x = Cubic(p0.X, p1.X, p2.X, p3.X, t);
             float y = Cubic(p0.Y, p1.Y, p2.Y, p3.Y, t);
             poly.Add(new PointF(x, y));
@@ -220,24 +224,26 @@ internal static class SvgPathParser
 
     /// <summary>
     /// Only peeks at the next character, without moving the cursor, to see if the current command
-    /// repeats. A number that starts with '.' is not seen here, so it ends the repeat.
+    /// repeats.
     /// </summary>
     private static bool TryReadNextNumber(string d, int cursor)
     {
         int save = cursor;
         SkipSeparators(d, ref save);
-        return save < d.Length && (char.IsDigit(d[save]) || d[save] == '-' || d[save] == '+');
+        return save < d.Length && (char.IsDigit(d[save]) || d[save] == '-' || d[save] == '+' || d[save] == '.');
     }
 
     private static float ReadNumber(string d, ref int cursor)
     {
         SkipSeparators(d, ref cursor);
         int start = cursor;
-        // Takes any run of digits, signs, dots and exponents. "1-2" with no separator becomes one
-        // token, and float.Parse then throws FormatException.
+        // Takes a run of digits, one dot and exponents; a sign only at the start or after an
+        // exponent. So "1-2" reads 1, then -2, and "2.5.5" reads 2.5, then .5.
         while (cursor < d.Length &&
-               (char.IsDigit(d[cursor]) || d[cursor] == '-' || d[cursor] == '+' ||
-                d[cursor] == '.' || d[cursor] == 'e' || d[cursor] == 'E')) cursor++;
+               (char.IsDigit(d[cursor]) ||
+                ((d[cursor] == '-' || d[cursor] == '+') && (cursor == start || d[cursor - 1] == 'e' || d[cursor - 1] == 'E')) ||
+                (d[cursor] == '.' && d.IndexOf('.', start, cursor - start) < 0) ||
+                d[cursor] == 'e' || d[cursor] == 'E')) cursor++;
 
         string s = d.Substring(start, cursor - start);
         // Invariant culture so that '.' is the decimal point whatever the system locale.

@@ -582,10 +582,12 @@ namespace ATAS_Indikator.UI
                 var shortSignals = filtered.Where(s => s.Direction < 0).ToList();
 
                 // Normale Pfeile in ihre bereits existierenden DataSeries setzen
+                decimal? longBase = null, shortBase = null;
                 if (longSignals.Count > 0)
                 {
                     var longBarMin  = longSignals.Min(s => s.Price);
                     var firstLongY  = longBarMin - _p.AbstandZuKerzen * _tickSize;
+                    longBase = firstLongY - (longSignals.Count - 1) * _p.PfeilAbstand * _tickSize;
                     for (int slot = 0; slot < longSignals.Count; slot++)
                     {
                         var sig = longSignals[slot];
@@ -601,6 +603,7 @@ namespace ATAS_Indikator.UI
                 {
                     var shortBarMax = shortSignals.Max(s => s.Price);
                     var firstShortY = shortBarMax + _p.AbstandZuKerzen * _tickSize;
+                    shortBase = firstShortY + (shortSignals.Count - 1) * _p.PfeilAbstand * _tickSize;
                     for (int slot = 0; slot < shortSignals.Count; slot++)
                     {
                         var sig = shortSignals[slot];
@@ -612,15 +615,15 @@ namespace ATAS_Indikator.UI
                     }
                 }
                 
-                // Cluster-Pfeile
+                // Cluster-Pfeile: placed as in Render, only while clusters are on, and
+                // SignalClusterAbstand ticks beyond the last stacked arrow (or the signal's price).
+                if (_p.SignalClusterAktivieren)
                 foreach (var cs in clusterSignals)
                 {
-                    // On a rebuild, cluster markers sit at the raw signal price without the arrow
-                    // offset, and regardless of SignalClusterAktivieren.
                     if (cs.Direction > 0)
-                        SafeSet(_clusterLongSeries, bar, cs.Price);
+                        SafeSet(_clusterLongSeries, bar, (longBase ?? cs.Price) - _p.SignalClusterAbstand * _tickSize);
                     else if (cs.Direction < 0)
-                        SafeSet(_clusterShortSeries, bar, cs.Price);
+                        SafeSet(_clusterShortSeries, bar, (shortBase ?? cs.Price) + _p.SignalClusterAbstand * _tickSize);
                 }
                 
                 // Supra-Pfeile
@@ -661,15 +664,15 @@ namespace ATAS_Indikator.UI
             // Finde alle Keys die mit diesem Typ beginnen
             foreach (var key in _longSeriesByType.Keys.ToList())
             {
-                // The prefix match also hits longer type names. "delta" clears "deltaturnaround"
-                // keys as well as "delta_1" and "delta_2".
-                if (key.StartsWith(typeKey))
+                // The type's own key and its numbered slots: "delta" clears "delta_1" and
+                // "delta_2" but not "deltaturnaround".
+                if (key == typeKey || key.StartsWith(typeKey + "_"))
                     _longSeriesByType[key].Clear();
             }
             
             foreach (var key in _shortSeriesByType.Keys.ToList())
             {
-                if (key.StartsWith(typeKey))
+                if (key == typeKey || key.StartsWith(typeKey + "_"))
                     _shortSeriesByType[key].Clear();
             }
         }

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using ATAS.Indicators;
+using ATAS_Indikator.Rendering;
 using OFT.Rendering.Context;
 using Xunit;
 using static ATAS_Indikator.Tests.TestData;
@@ -87,6 +90,14 @@ namespace ATAS_Indikator.Tests
                     "SupraLookbackPeriode=3", "SupraMindestanzahl=2", "SupraAbstand=4" }).ToArray());
             Assert.Equal(new[] { "3 CLUSTER Long", "4 CLUSTER Long" }, Kept(far).Where(s => s.Contains("CLUSTER")));
             Assert.DoesNotContain(Kept(far), s => s.Contains("SUPRA"));
+        }
+
+        [Fact]
+        public void The_logo_path_reader_ends_curves_at_their_end_point_and_reads_compact_numbers()
+        {
+            Assert.Equal(new PointF(10, 0), SvgPathParser.Parse("M0 0C0 10 10 10 10 0").SubPaths[0].Last());
+            Assert.Equal(new[] { new PointF(1, -2.5f), new PointF(.5f, 1), new PointF(-3, -4) }, SvgPathParser.Parse("M1-2.5.5 1L-3-4").SubPaths.Single());
+            Assert.Throws<FormatException>(() => SvgPathParser.Parse("M0 0L1 1Z2 2"));
         }
     }
 }

@@ -71,6 +71,11 @@ namespace ATAS_Indikator.Tests
             var (_, receiver) = RunPair(8, new[] { 2, 7 }, new string[0], window);
             Assert.Equal(new[] { 2, 3, 7 }, receiver.Signals.Select(s => s.BarIndex));
             Assert.Equal(new[] { "Modus : Empfänger", "Freigabe : AN", "Zeit : 600s/600s" }, Panel(receiver));
+
+            // Live, with a last bar opened 30 minutes ago: the seconds left run from now, 5 minutes after the signal.
+            receiver = Run(new[] { Bar(System.DateTime.Now.AddMinutes(-30), 200, 201, 199, 200) }, window.Append("CrossMarketEmpfaengerAktivieren=true").ToArray());
+            CrossMarketBus.NotifySignal(System.DateTime.UtcNow.AddMinutes(-5), 0);
+            Assert.Equal("Zeit : 300s/600s", Panel(receiver)[2]);
         }
     }
 }

@@ -36,8 +36,9 @@ internal sealed class CrossMarketStatusRenderer : RendererBase
         DateTime barTimeUtc = _times[idx].ToUniversalTime();
         DateTime now = DateTime.UtcNow;
 
-        // Verwende aktuelle Zeit, da _times[idx] oft nur das Datum enthält
-        DateTime nowForTiming = Math.Abs((now - barTimeUtc).TotalMinutes) < 5 ? now : barTimeUtc;
+        // Verwende aktuelle Zeit, da _times[idx] oft nur das Datum enthält: a last bar within a
+        // day of now is the live one, however long its bars; an older chart counts in bar time.
+        DateTime nowForTiming = Math.Abs((now - barTimeUtc).TotalDays) < 1 ? now : barTimeUtc;
         
         bool currentOpen   = ATAS_Indikator.CrossMarket.CrossMarketBus.GetOpen();
         // -1 marks a value not computed; it is only shown when the same settings make it computed.
