@@ -442,22 +442,15 @@ namespace ATAS_Indikator.UI
             }
             catch (TaskCanceledException)
             {
-                // Timeout
-                HandleLocalFallback("Zeitüberschreitung beim Server-Zugriff.");
-                // By the time false is returned here, the consent has already been appended to
-                // pending_agb.jsonl. The HttpClient timeout surfaces as TaskCanceledException.
+                // Timeout. The HttpClient timeout surfaces as TaskCanceledException. No pending
+                // entry is written here: only a Yes to the offline prompt writes one.
                 return false;
             }
             catch (HttpRequestException)
             {
-                HandleLocalFallback("Netzwerkfehler beim Server-Zugriff.");
                 return false;
             }
-            catch (Exception)
-            {
-                // Other exceptions return false without writing a pending entry.
-                return false;
-            }
+            // Other exceptions reach ProcessAcceptanceAsync, which shows their message.
         }
 
         /// <summary>
@@ -493,8 +486,6 @@ namespace ATAS_Indikator.UI
                 // AppendAllText creates the file if it does not exist yet.
                 File.AppendAllText(fallbackPath, jsonLine);
 
-                // When called from SendAcceptanceToServerAsync, this text is replaced moments
-                // later by HandleAcceptanceError.
                 StatusTextBlock.Text = "Offline gespeichert - wird später übermittelt.";
                 StatusTextBlock.Foreground = Brushes.Orange;
             }
@@ -523,6 +514,9 @@ namespace ATAS_Indikator.UI
             // re-enables the controls for another attempt.
             if (result == MessageBoxResult.Yes)
             {
+                // The window stays disabled until it closes, so Continue cannot submit again
+                // during the delay after the finally block re-enables the button.
+                IsEnabled = false;
                 HandleLocalFallback(message);
                 
                 // Allow user to continue
