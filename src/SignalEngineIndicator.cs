@@ -224,7 +224,7 @@ namespace ATAS_Indikator
             {
                 AddGuard(new TimeGuard(_p, Times));
                 if (_p.GuardSessionUs || _p.GuardSessionEuro) AddGuard(new SessionGuard(_p, Times, Instrument));
-                if (_p.GuardNewsEnabled) AddGuard(new NewsGuard(NewsParameters(), Times, NewsService(), this, _p.DebugLogging));
+                if (_p.GuardNewsEnabled) AddGuard(new NewsGuard(NewsParameters(), Times, GetNewsService(), this, _p.DebugLogging));
             }
             if (_p.GuardAtr) AddGuard(new AtrGuard(_p, Highs, Lows, Closes, Times));
             if (_p.GuardVolume) AddGuard(new VolumeGuard(this, _p, Closes, Pocs, Vahs, Vals, Vwaps, TickSize));
@@ -256,7 +256,7 @@ namespace ATAS_Indikator
         /// awaited (10 s at most; every load ends with a "[NEWS-SERVICE] Cache" log line), so
         /// that the bars already there are checked against the calendar.
         /// </summary>
-        private NewsService NewsService()
+        private NewsService GetNewsService()
         {
             if (_newsService != null) return _newsService;
             var loaded = new ManualResetEventSlim();

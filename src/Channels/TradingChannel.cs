@@ -18,14 +18,14 @@ namespace ATAS_Indikator.Channels
         /// Example: mean 100, deviation 1.5, multiplier 2, InnerOffsetTicks 4, tick 0.25 gives 100
         /// + 3 + 1 = 104. An index out of range yields 0, not an exception.
         /// </summary>
-        public decimal GetInnerUpper(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m + sd; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; var b = m + sd; var offset = InnerOffsetTicks * TickSize; return b + offset; } } catch (ArgumentOutOfRangeException) { return 0; } }
-        public decimal GetInnerLower(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m - sd; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; var b = m - sd; var offset = InnerOffsetTicks * TickSize; return b - offset; } } catch (ArgumentOutOfRangeException) { return 0; } }
+        public decimal GetInnerUpper(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m + sd; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m + sd + InnerOffsetTicks * TickSize; } } catch (ArgumentOutOfRangeException) { return 0; } }
+        public decimal GetInnerLower(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m - sd; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m - sd - InnerOffsetTicks * TickSize; } } catch (ArgumentOutOfRangeException) { return 0; } }
         /// <summary>
         /// Outer bands always add OuterOffsetTicks on top of the deviation band; both branches give
         /// the same value and ignore the inner offset.
         /// </summary>
-        public decimal GetOuterUpper(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m + sd + OuterOffsetTicks * TickSize; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; var b = m + sd; var offset = OuterOffsetTicks * TickSize; return b + offset; } } catch (ArgumentOutOfRangeException) { return 0; } }
-        public decimal GetOuterLower(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m - sd - OuterOffsetTicks * TickSize; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; var b = m - sd; var offset = OuterOffsetTicks * TickSize; return b - offset; } } catch (ArgumentOutOfRangeException) { return 0; } }
+        public decimal GetOuterUpper(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m + sd + OuterOffsetTicks * TickSize; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m + sd + OuterOffsetTicks * TickSize; } } catch (ArgumentOutOfRangeException) { return 0; } }
+        public decimal GetOuterLower(int barIndex) { try { var m = GetValueAt(barIndex); if (InnerOffsetTicks == 0) { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m - sd - OuterOffsetTicks * TickSize; } else { var sd = GetStandardDeviationAt(barIndex) * StandardDeviationMultiplier; return m - sd - OuterOffsetTicks * TickSize; } } catch (ArgumentOutOfRangeException) { return 0; } }
         public bool IsInsideInner(int barIndex, decimal price) => price <= GetInnerUpper(barIndex) && price >= GetInnerLower(barIndex);
         public bool IsInsideOuter(int barIndex, decimal price) => price <= GetOuterUpper(barIndex) && price >= GetOuterLower(barIndex);
         /// <summary>
@@ -37,6 +37,6 @@ namespace ATAS_Indikator.Channels
         /// Flat when the absolute slope is below a share of one tick: tick 0.25 and 50 percent
         /// gives a limit of 0.125. A bar that cannot be evaluated counts as flat.
         /// </summary>
-        public bool IsRange(int barIndex, decimal tolerancePercent) { try { var s = GetSlopeAt(barIndex); var t = TickSize * (tolerancePercent / 100.0m); return Math.Abs(s) < t; } catch (ArgumentOutOfRangeException) { return true; } }
+        public bool IsRange(int barIndex, decimal tolerancePercent) { try { return Math.Abs(GetSlopeAt(barIndex)) < TickSize * (tolerancePercent / 100.0m); } catch (ArgumentOutOfRangeException) { return true; } }
     }
 }

@@ -15,11 +15,11 @@ namespace ATAS_Indikator.Guards
     /// </summary>
     public sealed class AtrGuard : BaseGuard
     {
+        private readonly ParameterDefinitions _p;
         /// <summary>
         /// The series lists are held by reference and read by index, so bars appended by the owner
         /// after construction are picked up on the next Update.
         /// </summary>
-        private readonly ParameterDefinitions _p;
         private readonly IReadOnlyList<decimal> _highs;
         private readonly IReadOnlyList<decimal> _lows;
         private readonly IReadOnlyList<decimal> _closes;
@@ -115,9 +115,8 @@ namespace ATAS_Indikator.Guards
             if (barIndex < 0 || barIndex >= _times.Count)
                 return false;
 
-            var t = _times[barIndex];
             // Inclusive bound: a bar stamped exactly at the lock end is still blocked.
-            return t <= _blockUntil.Value;
+            return _times[barIndex] <= _blockUntil.Value;
         }
 
         // ---------- interne ATR-Berechnung ohne Zukunftsdaten ----------

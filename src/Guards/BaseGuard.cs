@@ -11,7 +11,7 @@ namespace ATAS_Indikator.Guards
         /// </summary>
         public abstract string Name { get; }
 
-        /// <summary>Default-No‑Op (nur für zeitbasierte Guards relevant).</summary>
+        /// <summary>Default-No‑Op (für Guards, die nichts je Bar vorberechnen).</summary>
         public virtual void Update(int barIndex) { }
 
         public abstract bool IsActive(int barIndex);

@@ -30,7 +30,6 @@ namespace ATAS_Indikator.Guards
             var anyActive = false;
             foreach (var g in _guards)
             {
-                // nur zeitbasierte Guards benötigen ein Update
                 g.Update(barIndex);
                 if (g.IsActive(barIndex)) anyActive = true;
             }

@@ -130,7 +130,7 @@ namespace ATAS_Indikator.Guards
                     LoggerHelper.LogInfo(_indicator, $"[HIGHLIGHT-Y-GUARD] {_zones.Count} Zonen gefunden");
             }
 
-            // With no zones the lock state and the per-bar verdict stay unchanged from before.
+            // With no zones the lock state stays as it was and the bar is not blocked.
             if (_zones.Count == 0) return;
 
             // Prüfe ob akt. Close in einer gelben Zone liegt
@@ -149,16 +149,16 @@ namespace ATAS_Indikator.Guards
                     }
                     
                     // NEUER Block: Prüfe Eintritts-Bedingung basierend auf Direction
-                    bool leftToUp = prevClose > maxV;      // Von oben kommend
+                    bool fromAbove = prevClose > maxV;      // Von oben kommend
                     // Entry counts only if the previous close lay fully outside this zone; a close
                     // already inside never starts a block.
-                    bool leftToDown = prevClose < minV;    // Von unten kommend
+                    bool fromBelow = prevClose < minV;    // Von unten kommend
                     
                     bool shouldBlock = _p.HighlightYDirection switch
                     {
-                        HighlightYDirection.VonOben => leftToUp,
-                        HighlightYDirection.VonUnten => leftToDown,
-                        _ => leftToUp || leftToDown
+                        HighlightYDirection.VonOben => fromAbove,
+                        HighlightYDirection.VonUnten => fromBelow,
+                        _ => fromAbove || fromBelow
                     };
                     
                     if (shouldBlock)

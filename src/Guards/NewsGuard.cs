@@ -135,7 +135,6 @@ namespace ATAS_Indikator.Guards
                 // Solange der Cache nicht bereit ist, sofort leere Liste zurückgeben
                 if (!_newsService!.IsCacheReady)
                 {
-                    // Cache noch nicht bereit - sofort False zurückgeben
                     return new List<NewsEvent>();
                 }
 

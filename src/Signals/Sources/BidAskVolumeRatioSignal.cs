@@ -10,13 +10,11 @@ namespace ATAS_Indikator.Signals.Sources
 {
     /// <summary>
     /// Uses bid/ask volume symmetry to confirm market balance/momentum.
+    /// It fires when one side of the bar's volume outweighs the other by a ratio threshold, after a
+    /// minimum-volume gate.
     /// </summary>
     public sealed class BidAskVolumeRatioSignal : ISignalSource
     {
-        /// <summary>
-        /// Comments the signal source that fires when one side of the bar's volume outweighs the
-        /// other by a ratio threshold, after a minimum-volume gate.
-        /// </summary>
         private readonly BidAskVolumeRatioSignalParameter _p;
         private readonly ChannelManager _channelManager;
         private readonly ParameterDefinitions _ui;
@@ -64,7 +62,7 @@ namespace ATAS_Indikator.Signals.Sources
         {
             signal = null;
             // Bar 0 is rejected even though only the current bar is read below.
-            if (barIndex < 1 || barIndex >= _volumes.Count) return false; // Need previous bar close
+            if (barIndex < 1 || barIndex >= _volumes.Count) return false;
 
             decimal totalVol = _volumes[barIndex];
             decimal deltaVol = _deltas[barIndex];

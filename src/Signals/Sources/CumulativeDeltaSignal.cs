@@ -8,12 +8,12 @@ using ATAS_Indikator.UI;
 
 namespace ATAS_Indikator.Signals.Sources
 {
+    /// <summary>
+    /// Signal source that sums bar deltas and fires once the running total reaches the threshold in
+    /// either direction.
+    /// </summary>
     public sealed class CumulativeDeltaSignal : ISignalSource
     {
-        /// <summary>
-        /// Comments the signal source that sums bar deltas and fires once the running total reaches
-        /// the threshold in either direction.
-        /// </summary>
         private readonly CumulativeDeltaSignalParameter _p;
         private readonly ChannelManager _channelManager;
         private readonly ParameterDefinitions _ui;

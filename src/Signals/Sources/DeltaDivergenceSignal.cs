@@ -7,14 +7,14 @@ using ATAS_Indikator.UI;
 
 namespace ATAS_Indikator.Signals.Sources
 {
+    /// <summary>
+    /// Signal source that smooths the gap between price slope and delta slope and fires when it crosses
+    /// a fixed band.
+    /// </summary>
     public sealed class DeltaDivergenceSignal : ISignalSource
     {
         public string Name => _ui.DeltaParameter.Name;
 
-        /// <summary>
-        /// Comments the signal source that smooths the gap between price slope and delta slope and
-        /// fires when it crosses a fixed band.
-        /// </summary>
         private readonly ParameterDefinitions _ui;
 
         private readonly IReadOnlyList<decimal> _closes;
@@ -152,15 +152,14 @@ namespace ATAS_Indikator.Signals.Sources
             _lastSignalBar = barIndex;
 
             // Build SignalDto — honor DivergenceOppositeSignal
-            bool shortChosen = short_setup ? _ui.DivergenceOppositeSignal : !_ui.DivergenceOppositeSignal;
-            var s = new SignalDto
+            bool longChosen = short_setup ? _ui.DivergenceOppositeSignal : !_ui.DivergenceOppositeSignal;
+            signal = new SignalDto
             {
                 BarIndex = barIndex,
-                Price = shortChosen ? _lows[barIndex] : _highs[barIndex],
-                Direction = shortChosen ? 1 : -1,
+                Price = longChosen ? _lows[barIndex] : _highs[barIndex],
+                Direction = longChosen ? 1 : -1,
                 Type = Name
             };
-            signal = s;
             return true;
         }
 
@@ -214,12 +213,11 @@ namespace ATAS_Indikator.Signals.Sources
             decimal sumX = 0m, sumY = 0m, sumXY = 0m, sumXX = 0m;
             for (int i = 0; i < len; i++)
             {
-                int idx = i;
                 decimal val = series[start + i];
-                sumX += idx;
+                sumX += i;
                 sumY += val;
-                sumXY += idx * val;
-                sumXX += idx * idx;
+                sumXY += i * val;
+                sumXX += i * i;
             }
             decimal n = len;
             decimal denom = (n * sumXX - sumX * sumX);

@@ -10,13 +10,11 @@ namespace ATAS_Indikator.Signals.Sources
 {
     /// <summary>
     /// Identifies exhaustion by checking for volume distribution between bar halves.
+    /// It fires at a channel edge when the half of the bar toward that edge carries little volume
+    /// compared with the other half.
     /// </summary>
     public sealed class ExhaustionSignal : ISignalSource
     {
-        /// <summary>
-        /// Comments the signal source that fires at a channel edge when the half of the bar toward
-        /// that edge carries little volume compared with the other half.
-        /// </summary>
         private readonly ExhaustionSignalParameter _p;
         private readonly ChannelManager _channelManager;
         private readonly ParameterDefinitions _ui;
@@ -55,7 +53,7 @@ namespace ATAS_Indikator.Signals.Sources
         {
             signal = null;
             // Minimum bar index before any test: 4 in automatic mode, the lookback in manual mode.
-            int reqBars = _p.AdaptiveAutomatic ? 4 : _p.ManualLookbackPeriod;
+            int reqBars = _p.AdaptiveAutomatic ? ExhaustionSignalParameter.INTERNAL_LOOKBACK : _p.ManualLookbackPeriod;
             // With debug logging on, manual mode marks bar 50 with a marker whose type reports the
             // settings, regardless of the bar's data; without it, no such marker is made.
             if (_ui.DebugLogging && !_p.AdaptiveAutomatic && barIndex == 50)
@@ -131,9 +129,9 @@ namespace ATAS_Indikator.Signals.Sources
                 decimal avgRatio = SafeDivide(sumRatio, validBars);
                 // Example: an average of 0.8 and VolumePercent of 25 give a limit of 0.6; a
                 // current ratio of 0.5 fires.
-                decimal threashold = avgRatio * (1 - (_p.VolumePercent / 100m));
+                decimal threshold = avgRatio * (1 - (_p.VolumePercent / 100m));
                 
-                if (currentRatio <= threashold) exhaustionFound = true;
+                if (currentRatio <= threshold) exhaustionFound = true;
             }
 
             if (!exhaustionFound) return false;

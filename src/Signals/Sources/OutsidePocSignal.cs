@@ -82,9 +82,9 @@ namespace ATAS_Indikator.Signals.Sources
             }
 
             // Channel filters are applied only when trading channel 0 is available.
-            if (_channelManager.TryGetTradingChannel(0, out var tcSperre) && tcSperre != null)
+            if (_channelManager.TryGetTradingChannel(0, out var tradingChannel) && tradingChannel != null)
             {
-                if (!TradeFilter.CanPrintSignalInTradingChannel(tcSperre, _ui.Kanal1, direction.Value, barIndex,
+                if (!TradeFilter.CanPrintSignalInTradingChannel(tradingChannel, _ui.Kanal1, direction.Value, barIndex,
                     _highs[barIndex], _lows[barIndex], _closes[barIndex]))
                     return false;
                 if (!TradeFilter.ChannelsAgree(_channelManager, _ui, direction.Value, barIndex))
