@@ -14,7 +14,7 @@ internal static class CrossMarketBus
     static readonly object _lock = new();
     public static DateTime LastSignalUtc { get; private set; } = DateTime.MinValue;
     
-    // Enhanced cross-market signal data
+    // Cross-market signal data
     public static bool CurrentOpen { get; private set; } = false;
     public static int LastSignalBar { get; private set; } = -1;
     public static int RemainingBars { get; private set; } = 0;

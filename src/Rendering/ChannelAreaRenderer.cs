@@ -104,7 +104,7 @@ namespace ATAS_Indikator.Rendering
             // Alle Werte sind jetzt bereits gesetzt und in tatsächlichen Preis-Einheiten
 
             // ============================================================
-            // 2. Pixel-basierte Geometrie-Funktionen (statt Preis-basiert)
+            // 2. Pixel-basierte Geometrie-Funktionen
             // ============================================================
             Color areaColor = GetChannelColor(slope);
             // KanalTransparenz works as opacity: a higher percent gives a higher alpha and a more
@@ -139,7 +139,7 @@ namespace ATAS_Indikator.Rendering
             // ============================================================
             // 3. Upper area curve - Polygon mit exakter Gleichheit
             // ============================================================
-            var upperOuterPixelPoints = new List<Point>();
+            var upperBandPoints = new List<Point>();
             
             // Vorwärts Pass (startBar → lastBar): Outer Upper Linie
             for (int i = 0; i < period; i++)
@@ -165,7 +165,7 @@ namespace ATAS_Indikator.Rendering
 
                     // A bar whose coordinates throw is dropped from the ring, not given a default
                     // point; the polygon then joins its neighbours directly.
-                    upperOuterPixelPoints.Add(new Point(x, y));
+                    upperBandPoints.Add(new Point(x, y));
                 }
                 catch { }
             }
@@ -188,20 +188,20 @@ namespace ATAS_Indikator.Rendering
                     int x = GetXByBarWithOffset(barIdx, halfStep);
                     int y = Indicator.ChartInfo.GetYByPrice(innerPrice);
 
-                    upperOuterPixelPoints.Add(new Point(x, y));
+                    upperBandPoints.Add(new Point(x, y));
                 }
                 catch { }
             }
 
             // FillPolygon needs at least three points. With fewer, for example period 1 giving two
             // points, the band is not drawn.
-            if (upperOuterPixelPoints.Count > 2)
-                ctx.FillPolygon(fillColor, upperOuterPixelPoints.ToArray());
+            if (upperBandPoints.Count > 2)
+                ctx.FillPolygon(fillColor, upperBandPoints.ToArray());
 
             // ============================================================
             // 4. Lower area curve
             // ============================================================
-            var lowerOuterPixelPoints = new List<Point>();
+            var lowerBandPoints = new List<Point>();
             
             // Vorwärts Pass (startBar → lastBar): Inner Lower Linie
             for (int i = 0; i < period; i++)
@@ -221,7 +221,7 @@ namespace ATAS_Indikator.Rendering
                     int x = GetXByBarWithOffset(barIdx, halfStep);
                     int y = Indicator.ChartInfo.GetYByPrice(innerPrice);
 
-                    lowerOuterPixelPoints.Add(new Point(x, y));
+                    lowerBandPoints.Add(new Point(x, y));
                 }
                 catch { }
             }
@@ -242,15 +242,15 @@ namespace ATAS_Indikator.Rendering
                     int x = GetXByBarWithOffset(barIdx, halfStep);
                     int y = Indicator.ChartInfo.GetYByPrice(outerPrice);
 
-                    lowerOuterPixelPoints.Add(new Point(x, y));
+                    lowerBandPoints.Add(new Point(x, y));
                 }
                 catch { }
             }
 
             // Both bands use the same fillColor, so they always share the slope colour of the last
             // bar.
-            if (lowerOuterPixelPoints.Count > 2)
-                ctx.FillPolygon(fillColor, lowerOuterPixelPoints.ToArray());
+            if (lowerBandPoints.Count > 2)
+                ctx.FillPolygon(fillColor, lowerBandPoints.ToArray());
         }
 
         /// <summary>

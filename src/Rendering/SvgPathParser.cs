@@ -1,4 +1,4 @@
-// SVG-Path Parser - Extrahiert aus SvgIconProvider.cs
+// SVG-Path Parser
 // Parst SVG-Path "d" Attribut und erstellt polyline points mit Bezierkurven approx
 
 using System;
@@ -84,7 +84,7 @@ internal static class SvgPathParser
                     UpdateBounds(path, p);
 
                     // implizite Linie-zu für weitere Koordinaten
-                    while (TryReadNextNumber(d, i))
+                    while (NextIsNumber(d, i))
                     {
                         p = ReadPoint(d, ref i, rel, cursor);
                         currentSub.Add(p);
@@ -103,7 +103,7 @@ internal static class SvgPathParser
                         currentSub!.Add(p);
                         UpdateBounds(path, p);
                         cursor = p;
-                        if (!TryReadNextNumber(d, i)) break;
+                        if (!NextIsNumber(d, i)) break;
                     }
                     break;
 
@@ -116,7 +116,7 @@ internal static class SvgPathParser
                         cursor = new PointF(x, cursor.Y);
                         currentSub!.Add(cursor);
                         UpdateBounds(path, cursor);
-                        if (!TryReadNextNumber(d, i)) break;
+                        if (!NextIsNumber(d, i)) break;
                     }
                     break;
 
@@ -129,7 +129,7 @@ internal static class SvgPathParser
                         cursor = new PointF(cursor.X, y);
                         currentSub!.Add(cursor);
                         UpdateBounds(path, cursor);
-                        if (!TryReadNextNumber(d, i)) break;
+                        if (!NextIsNumber(d, i)) break;
                     }
                     break;
 
@@ -139,16 +139,16 @@ internal static class SvgPathParser
                     {
                         var c1 = ReadPoint(d, ref i, rel, cursor);
                         var c2 = ReadPoint(d, ref i, rel, cursor);
-                        var c3 = ReadPoint(d, ref i, rel, cursor);
+                        var end = ReadPoint(d, ref i, rel, cursor);
 
                         // The curve is sampled into the polyline; the bounds take the control
                         // points too, so the box may be larger than the drawn curve.
-                        ApproxCubic(currentSub!, cursor, c1, c2, c3);
+                        ApproxCubic(currentSub!, cursor, c1, c2, end);
                         UpdateBounds(path, c1);
                         UpdateBounds(path, c2);
-                        UpdateBounds(path, c3);
-                        cursor = c3;
-                        if (!TryReadNextNumber(d, i)) break;
+                        UpdateBounds(path, end);
+                        cursor = end;
+                        if (!NextIsNumber(d, i)) break;
                     }
                     break;
 
@@ -226,7 +226,7 @@ internal static class SvgPathParser
     /// Only peeks at the next character, without moving the cursor, to see if the current command
     /// repeats.
     /// </summary>
-    private static bool TryReadNextNumber(string d, int cursor)
+    private static bool NextIsNumber(string d, int cursor)
     {
         int save = cursor;
         SkipSeparators(d, ref save);

@@ -268,8 +268,7 @@ namespace ATAS_Indikator.Services
                     // dropped here.
                     allEvents.AddRange(doc.Descendants("event")
                         .Select(e => MapForexFactoryEvent(e))
-                        .Where(e => e != null)
-                        .Cast<NewsEvent>());
+                        .Where(e => e != null));
                 }
                 catch (Exception ex)
                 {

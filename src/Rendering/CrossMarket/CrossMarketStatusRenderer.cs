@@ -13,19 +13,19 @@ namespace ATAS_Indikator.Rendering.CrossMarket;
 /// </summary>
 internal sealed class CrossMarketStatusRenderer : RendererBase
 {
-    private readonly ATAS_Indikator.CrossMarket.CrossMarketSettings _s;
+    private readonly ATAS_Indikator.CrossMarket.CrossMarketSettings _settings;
     private readonly IReadOnlyList<DateTime> _times;
     public CrossMarketStatusRenderer(Indicator indicator,
-                                     ATAS_Indikator.CrossMarket.CrossMarketSettings s,
+                                     ATAS_Indikator.CrossMarket.CrossMarketSettings settings,
                                      IReadOnlyList<DateTime> times) : base(indicator)
     {
-        _s     = s;
+        _settings = settings;
         _times = times;
     }
 
     protected override void OnRender(RenderContext ctx)
     {
-        if (!_s.Aktivieren) return;
+        if (!_settings.Aktivieren) return;
 
         // Reads the bar before CurrentBar; no panel is drawn when that index is outside the times
         // list.
@@ -46,30 +46,30 @@ internal sealed class CrossMarketStatusRenderer : RendererBase
         int candlesElapsed = -1;
 
         // Berechnen von Zeit- und Kerzenfenster
-        if (_s.ZeitfensterAktiv && _s.ZeitfensterSek > 0 && ATAS_Indikator.CrossMarket.CrossMarketBus.LastSignalUtc != DateTime.MinValue)
-            secondsLeft = Math.Max(0, _s.ZeitfensterSek - (nowForTiming - ATAS_Indikator.CrossMarket.CrossMarketBus.LastSignalUtc).TotalSeconds);
+        if (_settings.ZeitfensterAktiv && _settings.ZeitfensterSek > 0 && ATAS_Indikator.CrossMarket.CrossMarketBus.LastSignalUtc != DateTime.MinValue)
+            secondsLeft = Math.Max(0, _settings.ZeitfensterSek - (nowForTiming - ATAS_Indikator.CrossMarket.CrossMarketBus.LastSignalUtc).TotalSeconds);
 
-        if (_s.KerzenfensterAktiv && _s.AnzahlKerzen > 0)
+        if (_settings.KerzenfensterAktiv && _settings.AnzahlKerzen > 0)
         {
             int remaining = ATAS_Indikator.CrossMarket.CrossMarketBus.RemainingBars;
             // Elapsed is the count less the bars remaining; with AnzahlKerzen 5 and 2 remaining it
             // shows 3/5.
-            candlesElapsed = Math.Max(0, _s.AnzahlKerzen - remaining);
+            candlesElapsed = Math.Max(0, _settings.AnzahlKerzen - remaining);
         }
 
         // Textzeilen
         var lines = new List<string>
         {
-            "Modus : " + _s.Modus,
+            "Modus : " + _settings.Modus,
             "Freigabe : " + (currentOpen ? "AN" : "AUS")
         };
 
-        if (_s.IstEmpfaenger && currentOpen)
+        if (_settings.IstEmpfaenger && currentOpen)
         {
-            if (_s.ZeitfensterAktiv && _s.ZeitfensterSek > 0)
-                lines.Add($"Zeit : {secondsLeft:0}s/{_s.ZeitfensterSek}s");
-            if (_s.KerzenfensterAktiv && _s.AnzahlKerzen > 0)
-                lines.Add($"Kerzen : {candlesElapsed}/{_s.AnzahlKerzen}");
+            if (_settings.ZeitfensterAktiv && _settings.ZeitfensterSek > 0)
+                lines.Add($"Zeit : {secondsLeft:0}s/{_settings.ZeitfensterSek}s");
+            if (_settings.KerzenfensterAktiv && _settings.AnzahlKerzen > 0)
+                lines.Add($"Kerzen : {candlesElapsed}/{_settings.AnzahlKerzen}");
         }
 
         // Panel links neben der Legende
@@ -77,18 +77,18 @@ internal sealed class CrossMarketStatusRenderer : RendererBase
         int chartWidth = region.Width;
         int pad = ATAS_Indikator.Rendering.Common.ResolutionScaler.ScalePadding(chartWidth, 8);
         int lh  = ATAS_Indikator.Rendering.Common.ResolutionScaler.ScaleLineHeight(chartWidth, 20);
-        int right = ATAS_Indikator.Rendering.Common.ResolutionScaler.ScalePanelWidth(chartWidth, 250);
+        int panelWidth = ATAS_Indikator.Rendering.Common.ResolutionScaler.ScalePanelWidth(chartWidth, 250);
         int panelHeight = lines.Count * lh + pad * 2;
         var fnt = ATAS_Indikator.Rendering.Common.ResolutionScaler.CreateScaledFont(chartWidth, "Arial", 10);
 
         int rightMargin = ATAS_Indikator.Rendering.Common.ResolutionScaler.ScaleSpacing(chartWidth, 20);
-        int indicatorWidth = ATAS_Indikator.Rendering.Common.ResolutionScaler.ScalePanelWidth(chartWidth, 280);
-        int rightMostEdge = region.Width - indicatorWidth - rightMargin;
+        int legendWidth = ATAS_Indikator.Rendering.Common.ResolutionScaler.ScalePanelWidth(chartWidth, 280);
+        int legendLeftEdge = region.Width - legendWidth - rightMargin;
         // Matches the CrossMarket position that GuardStatusRenderer assumes: the legend edge less
         // this panel's width less one spacing.
-        int left = rightMostEdge - right - rightMargin;
+        int left = legendLeftEdge - panelWidth - rightMargin;
         int topMargin = rightMargin;
-        var panel = new Rectangle(left, topMargin, right, panelHeight);
+        var panel = new Rectangle(left, topMargin, panelWidth, panelHeight);
 
         ctx.FillRectangle(Bg, panel);
         ctx.DrawRectangle(RenderPens.Gray, panel);

@@ -16,7 +16,7 @@ namespace ATAS_Indikator.Rendering.Guards;
 internal sealed class GuardStatusRenderer : RendererBase
 {
     private readonly IGuardDataSource _source;
-    private readonly CrossMarketSettings _crossMarketSettings; // Added to check CrossMarket state
+    private readonly CrossMarketSettings _crossMarketSettings;
     
     public GuardStatusRenderer(Indicator indicator, IGuardDataSource source, CrossMarketSettings crossMarketSettings)
         : base(indicator)
@@ -40,7 +40,6 @@ internal sealed class GuardStatusRenderer : RendererBase
 
         var fnt = ResolutionScaler.CreateScaledFont(chartWidth, "Arial", 10);
 
-        // Fixed width calculation based on actual text measurement
         int maxTextWidth = 0;
         // The width follows the longest measured text, so the panel grows and shrinks as the guard
         // texts change.
@@ -66,14 +65,14 @@ internal sealed class GuardStatusRenderer : RendererBase
             int crossMarketWidth = ResolutionScaler.ScalePanelWidth(chartWidth, 250);
             // Left edge of the legend; this repeats the legend width and margin from
             // LegendRenderer, and both must change together.
-            int rightMostEdge = region.Width - legendWidth - marginFromRight;
+            int legendLeftEdge = region.Width - legendWidth - marginFromRight;
 
             bool crossMarketActive = _crossMarketSettings.Aktivieren;
 
             if (crossMarketActive)
             {
                 // Position guard to the LEFT of cross-market (with scaled spacing)
-                int crossMarketLeftEdge = rightMostEdge - crossMarketWidth - panelSpacing;
+                int crossMarketLeftEdge = legendLeftEdge - crossMarketWidth - panelSpacing;
                 // Math.Max keeps the panel on screen at the left margin; on narrow charts it may
                 // then overlap the panels to its right.
                 left = Math.Max(marginFromRight, crossMarketLeftEdge - panelWidth - panelSpacing);
@@ -81,8 +80,8 @@ internal sealed class GuardStatusRenderer : RendererBase
             }
             else
             {
-                // Position guard to the RIGHT of cross-market area (where cross-market would be)
-                left = Math.Max(marginFromRight, rightMostEdge - panelWidth - panelSpacing);
+                // Position guard where cross-market would be
+                left = Math.Max(marginFromRight, legendLeftEdge - panelWidth - panelSpacing);
             }
 
             y = yStart;
