@@ -166,7 +166,7 @@ namespace ATAS_Indikator.UI
             var lower = signalType.ToLower();
             
             // Spezifische Signal-Typen haben eigene Farben (VOR allgemeinen Prüfungen)
-            if (lower.Contains("turnaround")) return System.Windows.Media.Color.FromArgb(255, 212, 81, 0);     // DarkOrange #d45100 - MACD Turn
+            if (lower.Contains("turnaround")) return System.Windows.Media.Color.FromArgb(255, 212, 81, 0);     // DarkOrange #d45100 - Delta Turnaround
             if (lower.Contains("delta") && !lower.Contains("cumulative")) return System.Windows.Media.Color.FromRgb(255, 0, 0);       // Red #ff0000
             if (lower.Contains("outsidepoc") || lower.Contains("outside")) return System.Windows.Media.Color.FromRgb(224, 224, 0);    // Gold #e0e000
             if (lower.Contains("exhaustion")) return System.Windows.Media.Color.FromRgb(203, 175, 237);                              // Exhaustion #cbafed
@@ -217,7 +217,7 @@ namespace ATAS_Indikator.UI
             // ── Kanal-Mitte + Bänder für ALLE 3 Kanäle rendern ──
             var colorUp = System.Windows.Media.Color.FromRgb(0, 255, 0);
             var colorDn = System.Windows.Media.Color.FromRgb(255, 0, 0);
-            var colorSteep = System.Windows.Media.Color.FromRgb(255, 165, 0);
+            var colorFlat = System.Windows.Media.Color.FromRgb(255, 165, 0);
 
             for (int sys = 0; sys < 3; sys++)
             {
@@ -236,9 +236,9 @@ namespace ATAS_Indikator.UI
                 {
                     // The channel series have ShowZeroValue off, so writing 0 hides the line at
                     // that bar.
-                    ch.Item1[bar] = 0; // Center hidden
-                    ch.Item2[bar] = 0; // Upper hidden
-                    ch.Item3[bar] = 0; // Lower hidden
+                    ch.Center[bar] = 0;
+                    ch.Upper[bar] = 0;
+                    ch.Lower[bar] = 0;
                     continue; // Linien nicht zeichnen, aber Signals werden separat berechnet
                 }
 
@@ -248,17 +248,17 @@ namespace ATAS_Indikator.UI
                 {
                     if (sysActive)
                     {
-                        if (bar < ch.Item1.Count)
+                        if (bar < ch.Center.Count)
                         {
-                            ch.Item1[bar] = 0;
-                            ch.Item2[bar] = 0;
-                            ch.Item3[bar] = 0;
+                            ch.Center[bar] = 0;
+                            ch.Upper[bar] = 0;
+                            ch.Lower[bar] = 0;
                         }
                     }
                     continue;
                 }
 
-                var pChannel = sys == 0 ? _p.Kanal1.Period : sys == 1 ? _p.Kanal2.Period : _p.Kanal3.Period;
+                var pPeriod = sys == 0 ? _p.Kanal1.Period : sys == 1 ? _p.Kanal2.Period : _p.Kanal3.Period;
                 var pInner   = sys == 0 ? _p.Kanal1.InnerZone : sys == 1 ? _p.Kanal2.InnerZone : _p.Kanal3.InnerZone;
                 var pOuter   = sys == 0 ? _p.Kanal1.OuterZone : sys == 1 ? _p.Kanal2.OuterZone : _p.Kanal3.OuterZone;
                 var pSlope   = sys == 0 ? _p.Kanal1.SlopeTolerancePercent : sys == 1 ? _p.Kanal2.SlopeTolerancePercent : _p.Kanal3.SlopeTolerancePercent;
@@ -268,7 +268,7 @@ namespace ATAS_Indikator.UI
 
                 // This check is per channel, while the warm-up above uses the longest active
                 // period.
-                if (bar < pChannel - 1) continue;
+                if (bar < pPeriod - 1) continue;
                 
                 decimal slope, value, deviation;
                 try
@@ -283,13 +283,13 @@ namespace ATAS_Indikator.UI
 
                 // The clamp only takes effect if the per-channel check above is bypassed. After
                 // that check, startBar is at least 0.
-                int startBar = bar - pChannel + 1;
+                int startBar = bar - pPeriod + 1;
                 if (startBar < 0) startBar = 0;
 
                 // The channel is stored as value and slope at the current bar, so the left end is
                 // stepped back by period-1 bars. With value 105, slope 0.5 and period 11, the
                 // start value is 100.
-                var startValue   = value - slope * (pChannel - 1);
+                var startValue   = value - slope * (pPeriod - 1);
                 decimal absSlope = Math.Abs(slope);
                 // The flat threshold is a percentage of one tick per bar. 50 % with tick 0.25
                 // gives 0.125, and any slope below that in absolute value is tinted orange instead
@@ -298,7 +298,7 @@ namespace ATAS_Indikator.UI
 
                 // A slope of exactly zero that is not below the tolerance, which happens when the
                 // tolerance is 0, counts as rising.
-                var baseColor = absSlope < tolerance ? colorSteep : (slope >= 0 ? colorUp : colorDn);
+                var baseColor = absSlope < tolerance ? colorFlat : (slope >= 0 ? colorUp : colorDn);
 
                 // Deckkraft je Kanal: 1 = voll, 2 = 60 %, 3 = 30 %
                 double opacity = sys switch { 0 => 1d, 1 => 0.6, 2 => 0.3 };
@@ -306,9 +306,9 @@ namespace ATAS_Indikator.UI
                 // 76 for the three channels.
                 var chColor = ScaleAlpha(baseColor, opacity);
 
-                ch.Item2.Color = chColor;
-                ch.Item3.Color = chColor;
-                ch.Item1.Color = chColor;
+                ch.Upper.Color = chColor;
+                ch.Lower.Color = chColor;
+                ch.Center.Color = chColor;
 
                 // Zonen-Farben vom Hauptkanal synchronisieren (nur für 1)
                 if (sys == 0) {
@@ -327,11 +327,11 @@ namespace ATAS_Indikator.UI
                 // still holds the previous window's first point. It is zeroed so the line does not
                 // keep a stale tail.
                 int preBar = startBar - 1;
-                if (preBar >= 0 && preBar < ch.Item1.Count)
+                if (preBar >= 0 && preBar < ch.Center.Count)
                 {
-                    ch.Item1[preBar] = 0;
-                    ch.Item2[preBar] = 0;
-                    ch.Item3[preBar] = 0;
+                    ch.Center[preBar] = 0;
+                    ch.Upper[preBar] = 0;
+                    ch.Lower[preBar] = 0;
                     if (sys == 0) {
                         _upperInnerSeries[preBar] = 0;
                         _lowerInnerSeries[preBar] = 0;
@@ -340,21 +340,21 @@ namespace ATAS_Indikator.UI
                     }
                 }
 
-                // Every call rewrites the whole window of pChannel bars, so past bars always show
+                // Every call rewrites the whole window of pPeriod bars, so past bars always show
                 // the current regression line rather than the values at their own time.
-                for (int j = 0; j < pChannel; j++)
+                for (int j = 0; j < pPeriod; j++)
                 {
                     int screenBar = startBar + j;
                     if (screenBar < 0) continue;
                     decimal cv = startValue + slope * j;
-                    ch.Item1[screenBar] = cv;
-                    ch.Item2[screenBar] = cv + deviation;
-                    ch.Item3[screenBar] = cv - deviation;
+                    ch.Center[screenBar] = cv;
+                    ch.Upper[screenBar] = cv + deviation;
+                    ch.Lower[screenBar] = cv - deviation;
 
                     if (sys == 0) {
                         // Zone lines follow channel 1's hide flags so they vanish together with
                         // it. This branch is reached only when those flags are off, because the
-                        // hidden case returns earlier.
+                        // hidden case is skipped earlier.
                         if (_p.Kanal1.Deaktivieren || _p.Kanal1.KanalLinienAusblenden) {
                             _upperInnerSeries[screenBar] = 0;
                             _lowerInnerSeries[screenBar] = 0;
@@ -469,16 +469,14 @@ namespace ATAS_Indikator.UI
                                 // Without long arrows on this bar, the marker is measured from the
                                 // cluster signal's own price.
                                 var baseY = longBase ?? cs.Price;
-                                decimal p = baseY - _p.SignalClusterAbstand * _tickSize;
                                 // Several cluster signals of one direction share one series slot,
                                 // so the last one processed is the one shown.
-                                SafeSet(_clusterLongSeries, bar, p);
+                                SafeSet(_clusterLongSeries, bar, baseY - _p.SignalClusterAbstand * _tickSize);
                             }
                             else if (cs.Direction < 0)
                             {
                                 var baseY = shortBase ?? cs.Price;
-                                decimal p = baseY + _p.SignalClusterAbstand * _tickSize;
-                                SafeSet(_clusterShortSeries, bar, p);
+                                SafeSet(_clusterShortSeries, bar, baseY + _p.SignalClusterAbstand * _tickSize);
                             }
                         }
                     }
@@ -571,8 +569,8 @@ namespace ATAS_Indikator.UI
                 var filtered = otherSignals.GroupBy(s => new { s.Type, s.Direction, s.Price })
                                             .Select(g => g.First())
                                             .ToList();
-                // This fallback takes effect only when otherSignals is empty, in which case both
-                // lists are empty anyway.
+                // Grouping a non-empty list never gives an empty one, so this fallback never takes
+                // effect.
                 if (filtered.Count == 0 && otherSignals.Count > 0)
                     filtered = otherSignals;
                  

@@ -38,8 +38,8 @@ namespace ATAS_Indikator.UI
         [Display(Name="Cumulative Delta", Order=90, Description="Standalone kumulative Delta-Analyse. Eigenständige Trendstärke-Bewertung ohne Abhängigkeit von anderen Signalquellen. Web-Code: 259")]
         public bool CumulativeDelta{get=>_p.OderCumulativeDelta;set{_p.OderCumulativeDelta=value;}}
         /// <summary>
-        /// Written through unchanged, so zero, negative or very large numbers reach
-        /// OderMindestsignaleProKerze as entered. Whatever reads it must cope with a count above
+        /// Written through unchanged; OderMindestsignaleProKerze raises zero or negative numbers to 1
+        /// and keeps very large numbers as entered. Whatever reads it must cope with a count above
         /// the nine toggles above. For example, 10 can never be met by nine signals.
         /// </summary>
         [Display(Name="Mindestsignale pro Kerze", Order=100, Description="Bestimmt die erforderliche Anzahl gleichzeitiger ODER-Signale. Höhere Werte erhöhen Signalqualität, reduzieren aber Häufigkeit. Web-Code: 260")]

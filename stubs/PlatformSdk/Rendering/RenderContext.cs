@@ -25,33 +25,33 @@ namespace OFT.Rendering.Context
                 }
             }
             sb.Append(']');
-            Record($"FillPolygon({C(color)}, {sb})");
+            Record($"FillPolygon({FormatColor(color)}, {sb})");
         }
 
         public void FillRectangle(System.Drawing.Color color, System.Drawing.Rectangle rect)
-            => Record($"FillRectangle({C(color)}, {rect})");
+            => Record($"FillRectangle({FormatColor(color)}, {rect})");
 
         public void DrawRectangle(RenderPen pen, System.Drawing.Rectangle rect)
-            => Record($"DrawRectangle({P(pen)}, {rect})");
+            => Record($"DrawRectangle({FormatPen(pen)}, {rect})");
 
         public void DrawLine(RenderPen pen, int x1, int y1, int x2, int y2)
-            => Record($"DrawLine({P(pen)}, {x1}, {y1}, {x2}, {y2})");
+            => Record($"DrawLine({FormatPen(pen)}, {x1}, {y1}, {x2}, {y2})");
 
         public void FillEllipse(System.Drawing.Color color, System.Drawing.Rectangle rect)
-            => Record($"FillEllipse({C(color)}, {rect})");
+            => Record($"FillEllipse({FormatColor(color)}, {rect})");
 
         public void DrawEllipse(RenderPen pen, System.Drawing.Rectangle rect)
-            => Record($"DrawEllipse({P(pen)}, {rect})");
+            => Record($"DrawEllipse({FormatPen(pen)}, {rect})");
 
         public void DrawString(string text, RenderFont font, System.Drawing.Color color, int x, int y)
-            => Record($"DrawString(\"{text}\", {F(font)}, {C(color)}, {x}, {y})");
+            => Record($"DrawString(\"{text}\", {FormatFont(font)}, {FormatColor(color)}, {x}, {y})");
 
         // Width = ceil(length * size * 0.6), height = ceil(size * 1.5).
         public System.Drawing.Size MeasureString(string text, RenderFont font)
         {
             if (font == null)
                 throw new ArgumentNullException(nameof(font));
-            Record($"MeasureString(\"{text}\", {F(font)})");
+            Record($"MeasureString(\"{text}\", {FormatFont(font)})");
             int length = text == null ? 0 : text.Length;
             return new System.Drawing.Size(
                 (int)Math.Ceiling(length * font.Size * 0.6),
@@ -60,11 +60,11 @@ namespace OFT.Rendering.Context
 
         private void Record(string call) => Calls.Add(call);
 
-        private static string C(System.Drawing.Color c) => $"#{c.A:X2}{c.R:X2}{c.G:X2}{c.B:X2}";
+        private static string FormatColor(System.Drawing.Color c) => $"#{c.A:X2}{c.R:X2}{c.G:X2}{c.B:X2}";
 
-        private static string P(RenderPen pen) => pen == null ? "null" : C(pen.Color);
+        private static string FormatPen(RenderPen pen) => pen == null ? "null" : FormatColor(pen.Color);
 
-        private static string F(RenderFont font)
+        private static string FormatFont(RenderFont font)
             => font == null ? "null" : $"{font.Name} {font.Size.ToString(CultureInfo.InvariantCulture)}";
     }
 }
