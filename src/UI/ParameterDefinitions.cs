@@ -255,8 +255,8 @@ namespace ATAS_Indikator.UI
         public ParameterDefinitions()
         {
             // Kanal1 starts with every numeric value at zero but Period, which its setter raises to
-            // 2, the Period that Kanal2 and Kanal3 start at. These first instances get no callback, so edits to them
-            // before SetOnChangeAction do not reach _onChange.
+            // 2, the Period that Kanal2 and Kanal3 start at. These first instances get no callback,
+            // so edits to them before SetOnChangeAction do not reach _onChange.
             Kanal1 = new ChannelSettingsNoToggle
             {
                 InnerZone = 0, OuterZone = 0, Period = 0,
